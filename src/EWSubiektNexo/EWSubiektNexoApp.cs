@@ -180,7 +180,7 @@ namespace EWSubiektNexo {
         public override bool SprawdzZamowienie(Zamhead z, out string err) {
             err = "";
             // kontrahent
-            if (z == null) { err = "nieokreślony towar!"; return false; }
+            if (z == null) { err = "nieokreślone zamówienie!"; return false; }
             if (!SprawdzKontrahenta(z.Kontrahent, out err)) return false;
             // odbiorca
             if (z.Odbiorca != null && z.Kontrahent.Id != z.Odbiorca.Id) if (!SprawdzKontrahenta(z.Odbiorca, out err)) return false;

@@ -7,7 +7,7 @@ using SubiektNexoConnectorLib;
 namespace EWSubiektNexo {
     public class EWSubiektNexoApp : GoNetEksportApp {
 
-        public new SubiektNexoConnector Nexo { get { return (SubiektNexoConnector)FK; } }
+        public SubiektNexoConnector Nexo { get { return (SubiektNexoConnector)FK; } }
 
         #region system wtyczki
 

@@ -90,7 +90,7 @@ namespace EWSubiektNexo {
             kod = "";
             id = Nexo.GetIdKontrahenta(k.Skrotnazwy);
             if (id <= 0 && k.Impeksp != null && k.Impeksp.Length > 0) {
-                Impeksp imps = Array.Find(k.Impeksp, i => i.Idsystemout == 12 && i.Wersjazrodla == Ekspkonf.Wersjazrodla);
+                Impeksp imps = Array.Find(k.Impeksp, i => i.Idsystemout == IdSystemOut && i.Wersjazrodla == Ekspkonf.Wersjazrodla);
                 id = imps?.Idout.ToIntDef(-1) ?? -1;
             }
             if (id >= 0) {
@@ -145,7 +145,7 @@ namespace EWSubiektNexo {
             kod = "";
             id = Nexo.GetIdTowaru(t.Skrotnazwy);
             if (id <= 0 && t.Impeksp != null && t.Impeksp.Length > 0) {
-                Impeksp imps = Array.Find(t.Impeksp, i => i.Idsystemout == 12 && i.Wersjazrodla == Ekspkonf.Wersjazrodla);
+                Impeksp imps = Array.Find(t.Impeksp, i => i.Idsystemout == IdSystemOut && i.Wersjazrodla == Ekspkonf.Wersjazrodla);
                 id = imps?.Idout.ToIntDef(-1) ?? -1;
             }
             if (id >= 0) {
@@ -297,7 +297,7 @@ namespace EWSubiektNexo {
             if (f.Idrodzaj > 0) { err = "pobieranie możliwe jest tylko dla zwykłych faktur (nie dla zaliczkowych i proform)!"; return false; }
             // czy istnieje faktura
             if (IstniejeFaktura(f, out int id)) {
-                if (f.IdOut(12, Konfimport.Wersjazrodla) != id) { err = "id faktury w GoNet różni się od id faktury w systemie zewnętrznym!"; return false; }
+                if (f.IdOut(IdSystemOut, Konfimport.Wersjazrodla) != id) { err = "id faktury w GoNet różni się od id faktury w systemie zewnętrznym!"; return false; }
             } else { err = "nie znaleziono dokumentu " + f.Numer_str + " w systemie FK!"; return false; }
             return true;
         }

@@ -23,7 +23,7 @@ namespace EWSubiektNexo {
         #endregion
 
         /// <summary>
-        ///  L?.Info(str)
+        /// loguje konfigurację eksportu
         /// </summary>
         public override void OnLogEkspkonf() {
             try {
